@@ -202,9 +202,9 @@ namespace PRITAVIK.Gadget.Clock
                     shadows_b = new string[] { "0", "1", "7", "8" };
                     break;
             }
-            GenerateHelper.GenerateShading(tempFolder + "\\bg-a.png", shadows_a, fontStyle, shadingStyle, sz, offset);
+            GenerateHelper.GenerateShading(Path.Combine(tempFolder, "bg-a.png"), shadows_a, fontStyle, shadingStyle, sz, offset);
             Console.WriteLine("已生成：bg-a.png" + Environment.NewLine);
-            GenerateHelper.GenerateShading(tempFolder + "\\bg-b.png", shadows_b, fontStyle, shadingStyle, sz, offset);
+            GenerateHelper.GenerateShading(Path.Combine(tempFolder, "bg-b.png"), shadows_b, fontStyle, shadingStyle, sz, offset);
             Console.WriteLine("已生成：bg-b.png" + Environment.NewLine);
 
             //主要区域
@@ -212,7 +212,7 @@ namespace PRITAVIK.Gadget.Clock
             {
                 // Digits go to tempFolder while the colon goes to outputFolder; both are the same
                 // folder when called from GenerateTime.
-                GenerateHelper.GenerateText(tempFolder + "\\" + i.ToString() + ".png", i.ToString(), fontStyle, shadowStyle, glowStyle, glow, sz, offset);
+                GenerateHelper.GenerateText(Path.Combine(tempFolder, i.ToString() + ".png"), i.ToString(), fontStyle, shadowStyle, glowStyle, glow, sz, offset);
                 Console.WriteLine("已生成：" + i.ToString() + ".png" + Environment.NewLine);
             }
             
@@ -223,7 +223,7 @@ namespace PRITAVIK.Gadget.Clock
             szColon.Height = sz.Height;
             Point offsetColon = new Point(szColon.Width / 2 + colonRevise.OffsetX, szColon.Height / 2 + colonRevise.OffsetY);
 
-            GenerateHelper.GenerateText(outputFolder + "\\10.png", ":", fontStyle, shadowStyle, glowStyle, glow, szColon, offsetColon);
+            GenerateHelper.GenerateText(Path.Combine(outputFolder, "10.png"), ":", fontStyle, shadowStyle, glowStyle, glow, szColon, offsetColon);
             Console.WriteLine("已生成：10.png" + Environment.NewLine);
 
             Console.WriteLine("所有操作结束，正在退出。。。" + Environment.NewLine);
