@@ -231,13 +231,13 @@ namespace PRITAVIK.Gadget.Clock
 
         public void TestTime()
         {
-            // The 28th entry pads the list to the 29 fields GenerateTime requires.
+            // The 29 fields GenerateTime requires, ending with the glow flag 0 (glow off).
             string[] args = new string[] {
                 AppDomain.CurrentDomain.BaseDirectory, "浪漫雅圆", "96", "#ffffff", "100", "#ffffff", "1", 
                 "2", "#000000", "3", "60", 
                 "3", "#000000", "3", "25", 
                  "5", "0", "0", "12", "10", "0", "0","-4",
-                "1", "#ffffff", "2", "33","0" };
+                "1", "#ffffff", "2", "33","0", "0" };
 
             this.GenerateTime(string.Join(",", args));
         }
