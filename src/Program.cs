@@ -32,6 +32,7 @@ namespace PRITAVIK.Gadget.Clock
                     {
                         goto default;
                     }
+                    System.IO.Directory.CreateDirectory(args[3]);
                     GenerateHelper.CreateImage(args[1], args[2], args[3]);
                     break;
                 default:
