@@ -370,9 +370,11 @@ namespace PRITAVIK.Gadget.Clock
                     // Even positions get bg-a and odd positions get bg-b; (i+2)%2 equals i%2.
                     // Backgrounds advance by their own width, not the glyph width.
                     string m = (i + 2) % 2 == 0 ? "a" : "b";
-                    Bitmap bgBitmap = new Bitmap(System.IO.Path.Combine(path1, "bg-" + m + ".png"));
-                    g.DrawImage(bgBitmap, new Point(lastWidth, 0));
-                    lastWidth += bgBitmap.Width;
+                    using (Bitmap bgBitmap = new Bitmap(System.IO.Path.Combine(path1, "bg-" + m + ".png")))
+                    {
+                        g.DrawImage(bgBitmap, new Point(lastWidth, 0));
+                        lastWidth += bgBitmap.Width;
+                    }
                 }
 
                 // Glyphs are placed from the left edge again, on top of the backgrounds.
@@ -387,12 +389,17 @@ namespace PRITAVIK.Gadget.Clock
             finally
             {
                 if (g != null) ((IDisposable)g).Dispose();
+                foreach (Bitmap bmp in numBitmap)
+                {
+                    bmp.Dispose();
+                }
 
             }
 
             // The output is named after the full text, so the characters in text must be valid in
             // a file name.
             totalBitmap.Save(System.IO.Path.Combine(path2, text + ".png"), ImageFormat.Png);
+            totalBitmap.Dispose();
 
         }
 
