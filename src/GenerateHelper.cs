@@ -19,7 +19,10 @@ namespace PRITAVIK.Gadget.Clock
         /// </summary>
         public static void GenerateShading(string outputFile, string[] textArray, FontStyle fontStyle, ShadingStyle shadingStyle, Size imageSize, Point centerPoint)
         {
-            GenerateShading(textArray, fontStyle, shadingStyle, imageSize, centerPoint).Save(outputFile, ImageFormat.Png);
+            using (Bitmap bitmap = GenerateShading(textArray, fontStyle, shadingStyle, imageSize, centerPoint))
+            {
+                bitmap.Save(outputFile, ImageFormat.Png);
+            }
         }
 
         /// <summary>
@@ -61,18 +64,29 @@ namespace PRITAVIK.Gadget.Clock
                             FontSize = fontStyle.FontSize - 4,
                             Blur = shadingStyle.Blur
                         };
-                        g.DrawImage(GenerateText(text, fs, imageSize, centerPoint), new Point(0, 0));
+                        using (Bitmap layer = GenerateText(text, fs, imageSize, centerPoint))
+                        {
+                            g.DrawImage(layer, new Point(0, 0));
+                        }
                     }
 
                 }
+                p.Dispose();
+                sf.Dispose();
+                gp.Dispose();
             }
 
 
             // Blurs the whole stacked result once after every string is drawn, rather than once
             // per string.
             GaussianBlur gaussianBlur = new GaussianBlur(shadingStyle.Blur);
-            bitmap = gaussianBlur.Apply(bitmap);
-            return bitmap;
+            Bitmap result = gaussianBlur.Apply(bitmap);
+            // Apply hands back the same bitmap when there is nothing to blur.
+            if (result != bitmap)
+            {
+                bitmap.Dispose();
+            }
+            return result;
         }
 
 
@@ -81,7 +95,10 @@ namespace PRITAVIK.Gadget.Clock
         /// </summary>
         public static void GenerateText(string outputFile, string text, FontStyle fontStyle, ShadowStyle shadowStyle, GlowStyle glowStyle, bool glow, Size imageSize, Point centerPoint)
         {
-            GenerateText(text, fontStyle, shadowStyle, glowStyle, glow, imageSize, centerPoint).Save(outputFile, ImageFormat.Png);
+            using (Bitmap bitmap = GenerateText(text, fontStyle, shadowStyle, glowStyle, glow, imageSize, centerPoint))
+            {
+                bitmap.Save(outputFile, ImageFormat.Png);
+            }
         }
 
         /// <summary>
@@ -131,11 +148,13 @@ namespace PRITAVIK.Gadget.Clock
                         FontSize = fontStyle.FontSize,
                         Blur = fontStyle.Blur
                     };
-                    Bitmap bmp = GenerateText(text, fs, imageSize, centerPoint);
                     GaussianBlur gaussianBlur = new GaussianBlur(shadowStyle.Radius);
-                    bmp = gaussianBlur.Apply(bmp);
-                    // Only the shadow is offset. Parts moved past the canvas edge are cropped.
-                    g.DrawImage(bmp, new Point(shadowStyle.DeltaX, shadowStyle.DeltaY));
+                    using (Bitmap bmp = GenerateText(text, fs, imageSize, centerPoint))
+                    using (Bitmap blurred = gaussianBlur.Apply(bmp))
+                    {
+                        // Only the shadow is offset. Parts moved past the canvas edge are cropped.
+                        g.DrawImage(blurred, new Point(shadowStyle.DeltaX, shadowStyle.DeltaY));
+                    }
                 }
                 #endregion
 
@@ -155,10 +174,12 @@ namespace PRITAVIK.Gadget.Clock
                         FontSize = fontStyle.FontSize,
                         Blur = fontStyle.Blur
                     };
-                    Bitmap bmp = GenerateText(text, fs, imageSize, centerPoint);
                     GaussianBlur gaussianBlur = new GaussianBlur(glowStyle.Radius);
-                    bmp = gaussianBlur.Apply(bmp);
-                    g.DrawImage(bmp, new Point(0, 0));
+                    using (Bitmap bmp = GenerateText(text, fs, imageSize, centerPoint))
+                    using (Bitmap blurred = gaussianBlur.Apply(bmp))
+                    {
+                        g.DrawImage(blurred, new Point(0, 0));
+                    }
                 }
                 #endregion
 
@@ -176,8 +197,10 @@ namespace PRITAVIK.Gadget.Clock
 
                 if (fontStyle.Opacity != 0)
                 {
-                    Bitmap bmp = GenerateText(text, fontStyle, imageSize, centerPoint);
-                    g.DrawImage(bmp, new Point(0, 0));
+                    using (Bitmap bmp = GenerateText(text, fontStyle, imageSize, centerPoint))
+                    {
+                        g.DrawImage(bmp, new Point(0, 0));
+                    }
                 }
 
 
@@ -192,6 +215,7 @@ namespace PRITAVIK.Gadget.Clock
                     Color_Brush.SurroundColors = new Color[] { Color.Transparent };
 
                     g.FillPath(Color_Brush, gp);
+                    Color_Brush.Dispose();
                 }
                 #endregion
 
@@ -211,19 +235,32 @@ namespace PRITAVIK.Gadget.Clock
                         FontSize = fontStyle.FontSize,
                         Blur = 6
                     };
-                    Bitmap bmp = GenerateText(text, fs, imageSize, centerPoint);
                     GaussianBlur gaussianBlur = new GaussianBlur(fs.Blur);
-                    bmp = gaussianBlur.Apply(bmp);
-                    g.DrawImage(bmp, new Point(0, 0));
+                    using (Bitmap bmp = GenerateText(text, fs, imageSize, centerPoint))
+                    using (Bitmap blurred = gaussianBlur.Apply(bmp))
+                    {
+                        g.DrawImage(blurred, new Point(0, 0));
+                    }
                 }
                 #endregion
+
+                p.Dispose();
+                sf.Dispose();
+                Reg.Dispose();
+                Reg0.Dispose();
+                gp.Dispose();
             }
 
 
             // A final blur over the whole composite, using the font's own Blur value.
             GaussianBlur gaussianBlur2 = new GaussianBlur(fontStyle.Blur);
-            bitmap = gaussianBlur2.Apply(bitmap);
-            return bitmap;
+            Bitmap result = gaussianBlur2.Apply(bitmap);
+            // Apply hands back the same bitmap when there is nothing to blur.
+            if (result != bitmap)
+            {
+                bitmap.Dispose();
+            }
+            return result;
         }
 
         /// <summary>
@@ -254,7 +291,10 @@ namespace PRITAVIK.Gadget.Clock
                 int alpha = style.Opacity * 255 / 100;
                 if (style.FillColor != Color.Transparent)
                 {
-                    g.FillPath(new SolidBrush(Color.FromArgb(alpha, style.FillColor)), gp);
+                    using (SolidBrush brush = new SolidBrush(Color.FromArgb(alpha, style.FillColor)))
+                    {
+                        g.FillPath(brush, gp);
+                    }
                 }
                 if (style.EdgeWidth > 0 && style.EdgeColor != Color.Transparent)
                 {
@@ -262,11 +302,13 @@ namespace PRITAVIK.Gadget.Clock
                     // 40% gives a fill of 102 and an edge of 152, and 100% gives 255 for both.
                     alpha += 50;
                     if (alpha > 255) alpha = 255;
+                    p.Dispose();
                     p = new Pen(Color.FromArgb(alpha, style.EdgeColor), style.EdgeWidth);
                     g.DrawPath(p, gp);
                 }
 
                 p.Dispose();
+                sf.Dispose();
                 gp.Dispose();
             }
             return bitmap;
@@ -281,8 +323,7 @@ namespace PRITAVIK.Gadget.Clock
         /// </summary>
         public static Size ComputeSize(FontStyle fontStyle, string baseText)
         {
-            Bitmap bitmap = new Bitmap((int)fontStyle.FontSize, (int)fontStyle.FontSize, PixelFormat.Format32bppArgb);
-
+            using (Bitmap bitmap = new Bitmap((int)fontStyle.FontSize, (int)fontStyle.FontSize, PixelFormat.Format32bppArgb))
             using (Graphics g = Graphics.FromImage(bitmap))
             {
                 g.SmoothingMode = SmoothingMode.HighQuality;
@@ -298,8 +339,12 @@ namespace PRITAVIK.Gadget.Clock
                 gp.AddString(baseText, fontStyle.FontFamily, 0, fontStyle.FontSize, new Point(0, 0), sf);
 
 
+                p.Dispose();
                 p = new Pen(Color.Black, fontStyle.EdgeWidth);
-                g.FillPath(new SolidBrush(Color.Black), gp);
+                using (SolidBrush brush = new SolidBrush(Color.Black))
+                {
+                    g.FillPath(brush, gp);
+                }
                 g.DrawPath(p, gp);
 
                 // The bounds come from the bare glyph outline and do not include the pen width.
@@ -307,6 +352,7 @@ namespace PRITAVIK.Gadget.Clock
                 int height = (int)gp.GetBounds().Height;
 
                 p.Dispose();
+                sf.Dispose();
                 gp.Dispose();
                 // Adds 10% to the width and 20% to the height as room for edge and effects. For
                 // example, bounds of 50x70 give 55x84. Casting to int truncates, both before and
