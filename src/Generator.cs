@@ -35,6 +35,7 @@ namespace PRITAVIK.Gadget.Clock
                     sbFonts.AppendFormat("<option value=\"{0}\">{0}</option>", familys[i].Name);
                 }
                 sbFonts.Append("</select>");
+                ifc.Dispose();
                 fontList = sbFonts.ToString();
             }
             return fontList;
@@ -161,6 +162,7 @@ namespace PRITAVIK.Gadget.Clock
                 // Only the value 1 turns glow on; any other integer turns it off.
                 bool glow = int.Parse(args[28]) == 1;
                 GenerateTimeImages(fontStyle, shadowStyle, glowStyle, numRevise, colonRevise, shadingStyle, glow, outputFolder, tempFolder);
+                fontStyle.FontFamily.Dispose();
             }
             catch (Exception e)
             {
