@@ -129,9 +129,9 @@ namespace PRITAVIK.Gadget.Clock
                 gp.AddString(text, fontStyle.FontFamily, 0, fontStyle.FontSize, centerPoint, sf);
 
                 // Define the clipping areas
-                Region Reg = new System.Drawing.Region(gp);
+                Region glyphRegion = new System.Drawing.Region(gp);
                 // Covers the full bitmap, so setting it as the clip undoes the glyph-only clip.
-                Region Reg0 = new System.Drawing.Region(new Rectangle(0, 0, bitmap.Width, bitmap.Height));
+                Region canvasRegion = new System.Drawing.Region(new Rectangle(0, 0, bitmap.Width, bitmap.Height));
 
                 #region Shadow Drawing
                 // A shadow is skipped when shadowStyle is null or its opacity is 0. An
@@ -189,10 +189,10 @@ namespace PRITAVIK.Gadget.Clock
                 // must run after those layers are drawn and before the text is drawn.
                 if (fontStyle.Opacity != 100)
                 {
-                    g.Clip = Reg;
+                    g.Clip = glyphRegion;
                     g.Clear(Color.Transparent);
                     // Restores drawing to the whole canvas for the later layers.
-                    g.Clip = Reg0;
+                    g.Clip = canvasRegion;
                 }
 
                 if (fontStyle.Opacity != 0)
@@ -210,12 +210,12 @@ namespace PRITAVIK.Gadget.Clock
                 // gives 60*255/100 = 153.
                 if (fontStyle.Opacity != 0)
                 {
-                    PathGradientBrush Color_Brush = new PathGradientBrush(gp);
-                    Color_Brush.CenterColor = Color.FromArgb(fontStyle.Opacity * 255 / 100, fontStyle.FillColor);
-                    Color_Brush.SurroundColors = new Color[] { Color.Transparent };
+                    PathGradientBrush fillBrush = new PathGradientBrush(gp);
+                    fillBrush.CenterColor = Color.FromArgb(fontStyle.Opacity * 255 / 100, fontStyle.FillColor);
+                    fillBrush.SurroundColors = new Color[] { Color.Transparent };
 
-                    g.FillPath(Color_Brush, gp);
-                    Color_Brush.Dispose();
+                    g.FillPath(fillBrush, gp);
+                    fillBrush.Dispose();
                 }
                 #endregion
 
@@ -246,15 +246,15 @@ namespace PRITAVIK.Gadget.Clock
 
                 p.Dispose();
                 sf.Dispose();
-                Reg.Dispose();
-                Reg0.Dispose();
+                glyphRegion.Dispose();
+                canvasRegion.Dispose();
                 gp.Dispose();
             }
 
 
             // A final blur over the whole composite, using the font's own Blur value.
-            GaussianBlur gaussianBlur2 = new GaussianBlur(fontStyle.Blur);
-            Bitmap result = gaussianBlur2.Apply(bitmap);
+            GaussianBlur finalBlur = new GaussianBlur(fontStyle.Blur);
+            Bitmap result = finalBlur.Apply(bitmap);
             // Apply hands back the same bitmap when there is nothing to blur.
             if (result != bitmap)
             {
@@ -377,10 +377,10 @@ namespace PRITAVIK.Gadget.Clock
 
 
         /// <summary>
-        /// Loads "&lt;char&gt;.png" for each character of text from path1, lays the images left to
-        /// right over alternating backgrounds, and writes "&lt;text&gt;.png" to path2.
+        /// Loads "&lt;char&gt;.png" for each character of text from imageFolder, lays the images
+        /// left to right over alternating backgrounds, and writes "&lt;text&gt;.png" to outputFolder.
         /// </summary>
-        public static void CreateImage(string text, string path1, string path2)
+        public static void CreateImage(string text, string imageFolder, string outputFolder)
         {
             int count = text.Length;
             int totalWidth = 0;
@@ -389,7 +389,7 @@ namespace PRITAVIK.Gadget.Clock
             Bitmap[] numBitmap = new Bitmap[count];
             for (int i = 0; i < count; i++)
             {
-                numBitmap[i] = new Bitmap(System.IO.Path.Combine(path1, text[i] + ".png"));
+                numBitmap[i] = new Bitmap(System.IO.Path.Combine(imageFolder, text[i] + ".png"));
                 totalWidth += numBitmap[i].Width;
 
                 if (numBitmap[i].Height > maxHeight)
@@ -416,7 +416,7 @@ namespace PRITAVIK.Gadget.Clock
                     // Even positions get bg-a and odd positions get bg-b; (i+2)%2 equals i%2.
                     // Backgrounds advance by their own width, not the glyph width.
                     string m = (i + 2) % 2 == 0 ? "a" : "b";
-                    using (Bitmap bgBitmap = new Bitmap(System.IO.Path.Combine(path1, "bg-" + m + ".png")))
+                    using (Bitmap bgBitmap = new Bitmap(System.IO.Path.Combine(imageFolder, "bg-" + m + ".png")))
                     {
                         g.DrawImage(bgBitmap, new Point(lastWidth, 0));
                         lastWidth += bgBitmap.Width;
@@ -444,7 +444,7 @@ namespace PRITAVIK.Gadget.Clock
 
             // The output is named after the full text, so the characters in text must be valid in
             // a file name.
-            totalBitmap.Save(System.IO.Path.Combine(path2, text + ".png"), ImageFormat.Png);
+            totalBitmap.Save(System.IO.Path.Combine(outputFolder, text + ".png"), ImageFormat.Png);
             totalBitmap.Dispose();
 
         }
