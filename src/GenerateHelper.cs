@@ -2,7 +2,6 @@ using System;
 using System.Drawing.Drawing2D;
 using System.Drawing;
 using System.Drawing.Text;
-using System.Windows.Forms;
 using System.Drawing.Imaging;
 using PRITAVIK.Gadget.Clock.Effects;
 
@@ -40,14 +39,6 @@ namespace PRITAVIK.Gadget.Clock
                 g.TextRenderingHint = TextRenderingHint.ClearTypeGridFit;
 
                 g.Clear(Color.Transparent);
-                GraphicsPath gp = new GraphicsPath();
-                Pen p = new Pen(Color.Transparent);
-
-                StringFormat sf = new StringFormat();
-                sf.Alignment = StringAlignment.Center;
-                sf.LineAlignment = StringAlignment.Center;
-
-
 
                 for (int i = 0; i < textArray.Length; i++)
                 {
@@ -71,9 +62,6 @@ namespace PRITAVIK.Gadget.Clock
                     }
 
                 }
-                p.Dispose();
-                sf.Dispose();
-                gp.Dispose();
             }
 
 
@@ -119,7 +107,6 @@ namespace PRITAVIK.Gadget.Clock
 
 
                 GraphicsPath gp = new GraphicsPath();
-                Pen p = new Pen(Color.Transparent);
 
                 StringFormat sf = new StringFormat();
                 sf.Alignment = StringAlignment.Center;
@@ -129,9 +116,9 @@ namespace PRITAVIK.Gadget.Clock
                 gp.AddString(text, fontStyle.FontFamily, 0, fontStyle.FontSize, centerPoint, sf);
 
                 // Define the clipping areas
-                Region glyphRegion = new System.Drawing.Region(gp);
+                Region glyphRegion = new Region(gp);
                 // Covers the full bitmap, so setting it as the clip undoes the glyph-only clip.
-                Region canvasRegion = new System.Drawing.Region(new Rectangle(0, 0, bitmap.Width, bitmap.Height));
+                Region canvasRegion = new Region(new Rectangle(0, 0, bitmap.Width, bitmap.Height));
 
                 #region Shadow Drawing
                 // A shadow is skipped when shadowStyle is null or its opacity is 0. An
@@ -244,7 +231,6 @@ namespace PRITAVIK.Gadget.Clock
                 }
                 #endregion
 
-                p.Dispose();
                 sf.Dispose();
                 glyphRegion.Dispose();
                 canvasRegion.Dispose();
@@ -278,7 +264,6 @@ namespace PRITAVIK.Gadget.Clock
                 g.CompositingQuality = CompositingQuality.HighQuality;
                 g.Clear(Color.Transparent);
                 GraphicsPath gp = new GraphicsPath();
-                Pen p = new Pen(Color.Transparent);
 
                 StringFormat sf = new StringFormat();
                 sf.Alignment = StringAlignment.Center;
@@ -302,12 +287,12 @@ namespace PRITAVIK.Gadget.Clock
                     // 40% gives a fill of 102 and an edge of 152, and 100% gives 255 for both.
                     alpha += 50;
                     if (alpha > 255) alpha = 255;
-                    p.Dispose();
-                    p = new Pen(Color.FromArgb(alpha, style.EdgeColor), style.EdgeWidth);
-                    g.DrawPath(p, gp);
+                    using (Pen p = new Pen(Color.FromArgb(alpha, style.EdgeColor), style.EdgeWidth))
+                    {
+                        g.DrawPath(p, gp);
+                    }
                 }
 
-                p.Dispose();
                 sf.Dispose();
                 gp.Dispose();
             }
@@ -331,7 +316,6 @@ namespace PRITAVIK.Gadget.Clock
                 g.InterpolationMode = InterpolationMode.HighQualityBicubic;
                 g.TextRenderingHint = TextRenderingHint.ClearTypeGridFit; //开启抗锯齿
                 GraphicsPath gp = new GraphicsPath();
-                Pen p = new Pen(Color.Transparent);
 
                 StringFormat sf = new StringFormat();
                 sf.Alignment = StringAlignment.Center;
@@ -339,8 +323,7 @@ namespace PRITAVIK.Gadget.Clock
                 gp.AddString(baseText, fontStyle.FontFamily, 0, fontStyle.FontSize, new Point(0, 0), sf);
 
 
-                p.Dispose();
-                p = new Pen(Color.Black, fontStyle.EdgeWidth);
+                Pen p = new Pen(Color.Black, fontStyle.EdgeWidth);
                 using (SolidBrush brush = new SolidBrush(Color.Black))
                 {
                     g.FillPath(brush, gp);
@@ -413,9 +396,9 @@ namespace PRITAVIK.Gadget.Clock
 
                 for (int i = 0; i < count; i++)
                 {
-                    // Even positions get bg-a and odd positions get bg-b; (i+2)%2 equals i%2.
+                    // Even positions get bg-a and odd positions get bg-b.
                     // Backgrounds advance by their own width, not the glyph width.
-                    string m = (i + 2) % 2 == 0 ? "a" : "b";
+                    string m = i % 2 == 0 ? "a" : "b";
                     using (Bitmap bgBitmap = new Bitmap(System.IO.Path.Combine(imageFolder, "bg-" + m + ".png")))
                     {
                         g.DrawImage(bgBitmap, new Point(lastWidth, 0));
@@ -434,7 +417,7 @@ namespace PRITAVIK.Gadget.Clock
             }
             finally
             {
-                if (g != null) ((IDisposable)g).Dispose();
+                g.Dispose();
                 foreach (Bitmap bmp in numBitmap)
                 {
                     bmp.Dispose();
