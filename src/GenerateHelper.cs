@@ -113,7 +113,7 @@ namespace PRITAVIK.Gadget.Clock
                 sf.LineAlignment = StringAlignment.Center;
                 // Style 0 is regular. The path is centred on centerPoint, so every layer built
                 // from the same text, font and centerPoint covers the same pixels.
-                gp.AddString(text, fontStyle.FontFamily, 0, fontStyle.FontSize, centerPoint, sf);
+                gp.AddString(text, fontStyle.FontFamily, (int)System.Drawing.FontStyle.Regular, fontStyle.FontSize, centerPoint, sf);
 
                 // Define the clipping areas
                 Region glyphRegion = new Region(gp);
@@ -268,7 +268,7 @@ namespace PRITAVIK.Gadget.Clock
                 StringFormat sf = new StringFormat();
                 sf.Alignment = StringAlignment.Center;
                 sf.LineAlignment = StringAlignment.Center;
-                gp.AddString(text, style.FontFamily, 0, style.FontSize, centerPoint, sf);
+                gp.AddString(text, style.FontFamily, (int)System.Drawing.FontStyle.Regular, style.FontSize, centerPoint, sf);
 
 
 
@@ -320,7 +320,7 @@ namespace PRITAVIK.Gadget.Clock
                 StringFormat sf = new StringFormat();
                 sf.Alignment = StringAlignment.Center;
                 sf.LineAlignment = StringAlignment.Center;
-                gp.AddString(baseText, fontStyle.FontFamily, 0, fontStyle.FontSize, new Point(0, 0), sf);
+                gp.AddString(baseText, fontStyle.FontFamily, (int)System.Drawing.FontStyle.Regular, fontStyle.FontSize, new Point(0, 0), sf);
 
 
                 Pen p = new Pen(Color.Black, fontStyle.EdgeWidth);
